@@ -1,0 +1,131 @@
+using System;
+
+namespace MpsseDrivers.Utils
+{
+  public enum SpiMode
+  {
+    SpiMode0 = 0x0,
+    SpiMode1 = 0x1,
+    SpiMode2 = 0x2,
+    SpiMode3 = 0x3
+  }
+
+  public enum ChipSelect
+  {
+    /// <summary>
+    /// These values sit in bits 2 to 4 of ConfigOptions, the field the ChipSelect property masks
+    /// with 0x1C.
+    /// </summary>
+    FlashChip1 = 0x0C,
+    FlashChip2 = 0x10,
+    DummyFlashChip = 0x0
+  }
+
+  public struct ChannelConfig
+  {
+    /// <summary>
+    /// Upper bound for ClockRateKhz, so ClockRate stays at or below 30,000,000.
+    /// </summary>
+    private const uint LIMIT_CLOCK_RATE_K_HZ = 30000;
+
+    public uint ClockRate;
+    public byte LatencyTimer;
+    public uint ConfigOptions;
+    public uint Pins;
+    public ushort Reserved;
+
+    public SpiMode SpiMode
+    {
+      get
+      {
+        var spiModeBits = 0x3u;
+        spiModeBits &= ConfigOptions;
+        return (SpiMode) spiModeBits;
+      }
+      set
+      {
+        var intVal = (uint) value;
+        // Clears the two mode bits and also bits 24 to 31, so any high option bits are lost
+        // whenever the mode is set.
+        ConfigOptions &= 0x00FFFFFCu;
+        ConfigOptions |= intVal;
+      }
+    }
+
+    public ChipSelect ChipSelect
+    {
+      get
+      {
+        var chipSelBits = 0x1Cu;
+        chipSelBits &= ConfigOptions;
+        return (ChipSelect)chipSelBits;
+      }
+      set
+      {
+        var intVal = (uint)value;
+        ConfigOptions &= (~0x1Cu);
+        ConfigOptions |= intVal;
+      }
+    }
+
+    /// <summary>
+    /// True means chip select is active high; a set bit 5 (0x20) marks it active low.
+    /// </summary>
+    public bool ChipSelectActiveState
+    {
+      get
+      {
+        // Compares everything above bit 4 against 1, so this reads false only when bit 5 is set
+        // and no higher bits are set.
+        var activeStateBit = ConfigOptions >> 5;
+        return (activeStateBit == 1u ? false : true);
+      }
+      set
+      {
+        if (!value)
+        {
+          ConfigOptions |= 0x20u;
+        }
+        else
+        {
+          ConfigOptions &= (~0x20u);
+        }
+      }
+    }
+
+    /// <summary>
+    /// Whole kilohertz; for example, 25,000 stores ClockRate 25,000,000. Reading it back truncates,
+    /// so 1,500 Hz reads as 1.
+    /// </summary>
+    public uint ClockRateKhz
+    {
+      get
+      {
+        return ClockRate/1000u;
+      }
+      set
+      {
+        if (value > LIMIT_CLOCK_RATE_K_HZ)
+        {
+          throw new Exception("Error:Clock rate value is not valid");
+        }
+        
+        ClockRate = value*1000u;
+      }
+    }
+
+    /// <summary>
+    /// Builds a ConfigOptions value from scratch; for example, mode 3, FlashChip1 and active low
+    /// give 0x3 | 0x0C | 0x20 = 0x2F.
+    /// </summary>
+    public static uint SetConfigOptions(SpiMode spiMode, ChipSelect chipSelect, bool chipSelectActiveState)
+    {
+      var configOptions = (uint)spiMode | (uint)chipSelect;
+      if (!chipSelectActiveState)
+      {
+        configOptions |=  0x20u;
+      }
+      return configOptions;
+    }
+  }
+}
