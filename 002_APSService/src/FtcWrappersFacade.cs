@@ -662,9 +662,9 @@ namespace APSService
                 Logger.Error("svf file path can't be empty.");
                 throw new ArgumentException("svf file path can't be empty.");
             }
-            CloseDevice(cmd.APSId);
+            CloseDevice(_currentDeviceId);
             FtcJtagWrapper.UpdateFpgaCode(cmd.FileName);
-            InitAps(cmd.APSId);
+            InitAps(_currentDeviceId);
         }
 
 

@@ -3,15 +3,12 @@ using APSCommon.Drivers;
 using APSCommon.General;
 using System.Collections;
 using log4net;
-using APSCommon.Sx;
 using System.Xml;
 using System.Xml.Serialization;
 using PowerDataStructure;
 using StateSignalMapping;
 using System.IO;
 using System.Reflection;
-using APSCommon.Drivers.EC;
-using APSCommon.Drivers.Thermal;
 
 namespace APS_UI
 {

@@ -1,5 +1,4 @@
 using APSCommon.Drivers;
-using APSCommon.Test.Api;
 
 namespace APS_UI
 {

@@ -7,7 +7,6 @@ using APSCommon.General;
 using APS_UI.User_Controls;
 using log4net;
 using APS_UI.Properties;
-using APSCommon.General.APSUISettings;
 
 namespace APS_UI
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Forms;
 using AMT_SW_GUI;
 using APSCommon.General;
-using APSCommon.General.APSUISettings;
 using log4net;
 using PowerDataStructure;
 

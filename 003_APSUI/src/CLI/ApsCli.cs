@@ -70,7 +70,7 @@ namespace APS_UI.CLI
         /// </summary>
         ApsCli()
         {
-            _apsMgr = ApsManagerFactory.GetDefaultApsManager();
+            _apsMgr = ApsManagerFactory.GetDefaultApsManager(null);
 
             _fgColor = Console.ForegroundColor;
         }
@@ -188,15 +188,15 @@ namespace APS_UI.CLI
                     case Commands.acdc:
                         // acdc and dc pass checkBattary and are refused on platforms without a
                         // battery. ac and g3 are not checked.
-                        SetPowerSourceCommand(PowerSource.ACDC, "ACDC", true);
+                        SetPowerSourceCommand(PowerSource.AcOrBattery, "ACDC", true);
                         break;
 
                     case Commands.ac:
-                        SetPowerSourceCommand(PowerSource.AC, "AC Only");
+                        SetPowerSourceCommand(PowerSource.Ac, "AC Only");
                         break;
 
                     case Commands.dc:
-                        SetPowerSourceCommand(PowerSource.DC, "DC Only", true);
+                        SetPowerSourceCommand(PowerSource.DcOrBattery, "DC Only", true);
                         break;
 
                     case Commands.g3:
@@ -460,7 +460,7 @@ namespace APS_UI.CLI
 
             // The factory returns a manager for the requested version. It replaces the current one
             // for this and all later commands.
-            _apsMgr = ApsManagerFactory.SetApsDriverType(aPsVersion);
+            _apsMgr = ApsManagerFactory.SetApsDriverType(aPsVersion, null);
             if (_apsMgr == null)
             {
                 // Thrown rather than continuing without a manager.
@@ -623,11 +623,11 @@ namespace APS_UI.CLI
             switch (usbSwitch)
             {
                 case "usb1":
-                    _apsMgr.SetActiveUsbSwitchOut(UsbSwitchOut.Usb1);
+                    _apsMgr.SetActiveUsbSwitchOut(UsbSwitchOut.USB_1);
                     break;
 
                 case "usb2":
-                    _apsMgr.SetActiveUsbSwitchOut(UsbSwitchOut.Usb2);
+                    _apsMgr.SetActiveUsbSwitchOut(UsbSwitchOut.USB_2);
                     break;
 
                 default:
@@ -771,7 +771,7 @@ namespace APS_UI.CLI
         bool GetExConnector(string[] args, out APSConnector connector)
         {
             // Preset because an out parameter must be assigned on every path, including the catch.
-            connector = APSConnector.Relay1;
+            connector = APSConnector.EXT1;
             bool customName = false;
 
             try
@@ -781,9 +781,9 @@ namespace APS_UI.CLI
                 var relayEx = _apsMgr.Settings.RelaysEx.Where(r => r.CustomName.Equals(args[1], StringComparison.OrdinalIgnoreCase));
                 foreach (var rEx in relayEx)
                 {
-                    // Index is an offset from Relay1, so Index 2 gives the member two places after
-                    // Relay1.
-                    connector = APSConnector.Relay1 + rEx.Index;
+                    // Index is an offset from EXT1, so Index 2 gives the member two places after
+                    // EXT1.
+                    connector = APSConnector.EXT1 + rEx.Index;
                     customName = true;
                 }
 
@@ -913,7 +913,7 @@ namespace APS_UI.CLI
                               "\t\t Note: This command is used to initialize the device, and\n" +
                               "\t\t should be used in the beginning of any script.",
 
-                                Commands.init, "Intel® APS", APSVersion.APS3);
+                                Commands.init, "Intel® APS", APSVersion.APS3, APSVersion.APS3);
 
             ConsoleManagment.WriteLineToConsole(@"  {0} <d>" + "\t Initializes {1} device <d> by name.",
                                 Commands.initDev, APSVersion.APS3);
