@@ -83,7 +83,7 @@ namespace APSService
                                 InitAps(chip.SerialNumber, connectedDeviceList);
                             }
                             var name = HandlesDictionary.GetHandlesBySerialNumber(chip.SerialNumber).DeviceName;
-                            devicesNames.Add(string.IsNullOrEmpty(name) || name.StartsWith("" + '\0') ? chip.SerialNumber : string.Format(chip.SerialNumber + " - " + name));
+                            devicesNames.Add(string.IsNullOrEmpty(name) || name.StartsWith("" + '\0', StringComparison.Ordinal) ? chip.SerialNumber : string.Format(chip.SerialNumber + " - " + name));
                         }
                     }
 

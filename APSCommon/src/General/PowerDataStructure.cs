@@ -2,15 +2,15 @@ using System;
 
 namespace PowerDataStructure
 {
-    public enum SystemState { On, Sleep, Hibernate, Off, na }
+    public enum SystemState { na, On, Sleep, Hibernate, Off }
 
-    public enum MeState { M0, M3, MOff, na }
+    public enum MeState { na, M0, M3, MOff }
 
-    public enum PgState { Good, Bad, na }
+    public enum PgState { na, Good, Bad }
 
-    public enum DeepSleepState { DeepSx, NotDeepSx, na }
+    public enum DeepSleepState { na, DeepSx, NotDeepSx }
 
-    public enum S0IxState { S0i0, S0i3, na }
+    public enum S0IxState { na, S0i0, S0i3 }
 
     public enum PlatformType
     {
