@@ -1,6 +1,9 @@
 using System;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using APS_UI.CLI;
+
+[assembly: InternalsVisibleTo("APS.Tests")]
 
 namespace APS_UI
 {

@@ -553,11 +553,11 @@ namespace APS_UI.CLI
                     var inex4State = _apsMgr.GetExtendedSignalState(stateArr, ExtendedSignals.Inex4);
                     var inex5State = _apsMgr.GetExtendedSignalState(stateArr, ExtendedSignals.Inex5);
                     ConsoleManagment.PrintCliMessage(ConsoleColor.Green, true,
-                                  "Inex1 (Deep-Sx) State: {" + inex1State +
-                           "}, Inex2 State: {" + inex2State +
-                           "}, Inex3 State: {" + inex3State +
-                           "}, Inex4 State: {" + inex4State +
-                           "}, Inex5 State: {" + inex5State + "}, ");
+                                  "Inex1 (Deep-Sx) State: {{" + inex1State +
+                           "}}, Inex2 State: {{" + inex2State +
+                           "}}, Inex3 State: {{" + inex3State +
+                           "}}, Inex4 State: {{" + inex4State +
+                           "}}, Inex5 State: {{" + inex5State + "}}, ");
                     break;
 
                 case Commands.ver:
