@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Threading.Tasks;
 using System.Windows.Forms;
 using APSCommon.General;
 using log4net;
@@ -14,9 +13,8 @@ namespace APS_UI
 
     /// <summary>
     /// Main window: connects the default manager to the selected board, holds the general tab and
-    /// polls the board states once a second. Connecting and polling run on a worker thread, one
-    /// job at a time, so a slow service does not freeze the window; the tab's handlers marshal
-    /// themselves to the UI thread.
+    /// polls the board states once a second on the UI thread, so a refresh of the tab and a click
+    /// on it never interleave.
     /// </summary>
     internal class APSAppForm : Form
     {
@@ -36,10 +34,6 @@ namespace APS_UI
         /// Makes the next poll refresh the tab even when the states did not change.
         /// </summary>
         private volatile bool _refreshRequested;
-        /// <summary>
-        /// The connect or poll job running; the timer starts no poll while it runs.
-        /// </summary>
-        private Task _job;
 
         internal APSAppForm()
         {
@@ -85,7 +79,7 @@ namespace APS_UI
             base.OnShown(e);
             if (_apsManager == null)
                 return;
-            _job = Task.Run(new Action(Connect));
+            Connect();
             _pollTimer.Start();
         }
 
@@ -99,9 +93,6 @@ namespace APS_UI
             if (_apsManager == null)
                 return;
 
-            // Jobs only post to the UI thread, so waiting here cannot deadlock.
-            if (_job != null)
-                _job.Wait(5000);
             try
             {
                 // Also saves the settings list to its file.
@@ -125,8 +116,7 @@ namespace APS_UI
 
         private void PollTimer_Tick(object sender, EventArgs e)
         {
-            if (_job == null || _job.IsCompleted)
-                _job = Task.Run(new Action(Poll));
+            Poll();
         }
 
         private void Connect()
