@@ -1,7 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.ServiceModel;
 using System.Text;
 using APSCommon;
 using APSCommonUtils;
@@ -16,7 +18,7 @@ namespace APS.Tests
     /// The service's jobs, called through WCF on the host as a client calls it.
     /// </summary>
     [Collection("Service")]
-    public class ServiceTests
+    public class ServiceTests : IDisposable
     {
         private readonly ServiceFixture _fixture;
         private readonly IFTCWrappersFacade _facade;
@@ -24,7 +26,12 @@ namespace APS.Tests
         public ServiceTests(ServiceFixture fixture)
         {
             _fixture = fixture;
-            _facade = fixture.CreateFacade();
+            _facade = ServiceFixture.CreateFacade();
+        }
+
+        public void Dispose()
+        {
+            ((IClientChannel)_facade).Close();
         }
 
         private ServiceCommandStatus Execute(APSCommand command, out byte[] retBytes, out string message)
