@@ -25,11 +25,6 @@ namespace APS_UI
         /// </summary>
         internal Exception ExceptionCaught { get; private set; }
 
-        /// <summary>
-        /// True when the operation ended after the user asked to cancel and it set e.Cancel.
-        /// </summary>
-        internal bool Cancelled { get; private set; }
-
         /// <param name="showMarquee">Shows a moving bar; otherwise the bar follows
         /// worker.ReportProgress.</param>
         /// <param name="allowCancel">Shows a Cancel button that calls worker.CancelAsync; the
@@ -106,7 +101,6 @@ namespace APS_UI
         private void Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             ExceptionCaught = e.Error;
-            Cancelled = e.Error == null && e.Cancelled;
             Close();
         }
     }

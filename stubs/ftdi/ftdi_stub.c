@@ -674,15 +674,15 @@ u32 JTAG_GenerateClockPulses(u32 h, u32 count)
 static int bit(const u8 *b, u32 i) { return b ? b[i / 8] >> (i % 8) & 1 : 0; }
 
 /* One scan of bits (bit 0 of byte 0 first): rbuf gets the previous bits of that register. */
-static u32 scan(u32 h, int ir, u32 bits, const u8 *wbuf, u32 wbytes, u8 *rbuf, u32 *rbytes, u32 state, int has_write)
+static u32 scan(u32 h, int ir, u32 bits, const u8 *wbuf, u32 wbytes, u8 *rbuf, u32 *rbytes, u32 state)
 {
   struct handle *d = get(h, K_JTAG);
   u32 nbytes = (bits + 7) / 8;
   if (!d) return INVALID_HANDLE;
-  if (has_write && !wbuf) return NULL_WRITE_DATA_BUFFER_POINTER;
+  if (!wbuf) return NULL_WRITE_DATA_BUFFER_POINTER;
   if (rbytes && !rbuf) return NULL_READ_DATA_BUFFER_POINTER;
   if (!bits) return INVALID_NUMBER_BITS;
-  if (has_write && wbytes < nbytes) return NUMBER_BYTES_TOO_SMALL;
+  if (wbytes < nbytes) return NUMBER_BYTES_TOO_SMALL;
   if (state < 1 || state > 6) return INVALID_TAP_CONTROLLER_STATE;
   struct board_mem *m = mem(d->board);
   int k = ir ? 0 : 1;
@@ -711,19 +711,12 @@ static u32 scan(u32 h, int ir, u32 bits, const u8 *wbuf, u32 wbytes, u8 *rbuf, u
 u32 JTAG_Write(u32 h, int ir, u32 bits, u8 *wbuf, u32 wbytes, u32 state)
 {
   LOCKED;
-  return scan(h, ir, bits, wbuf, wbytes, NULL, NULL, state, 1);
-}
-
-u32 JTAG_Read(u32 h, int ir, u32 bits, u8 *rbuf, u32 *rbytes, u32 state)
-{
-  LOCKED;
-  if (!rbytes) return INVALID_PARAMETER;
-  return scan(h, ir, bits, NULL, 0, rbuf, rbytes, state, 0);
+  return scan(h, ir, bits, wbuf, wbytes, NULL, NULL, state);
 }
 
 u32 JTAG_WriteRead(u32 h, int ir, u32 bits, u8 *wbuf, u32 wbytes, u8 *rbuf, u32 *rbytes, u32 state)
 {
   LOCKED;
   if (!rbytes) return INVALID_PARAMETER;
-  return scan(h, ir, bits, wbuf, wbytes, rbuf, rbytes, state, 1);
+  return scan(h, ir, bits, wbuf, wbytes, rbuf, rbytes, state);
 }

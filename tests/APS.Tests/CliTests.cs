@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace APS.Tests
@@ -34,16 +33,6 @@ namespace APS.Tests
             var result = ServiceFixture.RunUiWithSettingsIn(_dataHome, args);
             Assert.Equal(1, result.Item1);
             return result.Item2;
-        }
-
-        /// <summary>
-        /// Times (ms) of the stand-in's writes of a register of a board, with the values written.
-        /// </summary>
-        private Tuple<long, string>[] Writes(string chip, string op, int fromLength)
-        {
-            return _fixture.StubLog.Substring(fromLength).Split('\n')
-                .Select(l => Regex.Match(l, "^(\\d+) " + chip + " W " + op + " = (\\w+)$"))
-                .Where(m => m.Success).Select(m => Tuple.Create(long.Parse(m.Groups[1].Value), m.Groups[2].Value)).ToArray();
         }
 
         [Fact]
@@ -103,7 +92,7 @@ namespace APS.Tests
             Assert.Contains("illegal argument", Fails("rst", "-5"));
             Run("upwr");
 
-            var presses = Writes("APSTEST1B", "02", log);
+            var presses = _fixture.Writes(ServiceFixture.Board1, "02", log);
             Assert.Equal(new[] { "000001", "000000", "000002", "000000", "000001", "000000" }, presses.Select(p => p.Item2));
             Assert.InRange(presses[1].Item1 - presses[0].Item1, 700, 1500);
             Assert.InRange(presses[3].Item1 - presses[2].Item1, 500, 1300);
@@ -120,7 +109,7 @@ namespace APS.Tests
 
             var output = Run("cmos");
             Assert.Contains("Connect the clear CMOS jumper for 8000 ms", output);
-            var writes = Writes("APSTEST1B", Relays, log);
+            var writes = _fixture.Writes(ServiceFixture.Board1, Relays, log);
             Assert.Equal(new[] { "000000", "000004", "000000", "000000", "000001" }, writes.Select(w => w.Item2));
             Assert.InRange(writes[2].Item1 - writes[1].Item1, 8000, 8800);
         }
@@ -186,7 +175,7 @@ namespace APS.Tests
             Run("init", "APS3", ServiceFixture.Board1);
             var log = _fixture.StubLog.Length;
             Run("identify");
-            var writes = Writes("APSTEST1B", "03", log).Select(w => w.Item2).ToArray();
+            var writes = _fixture.Writes(ServiceFixture.Board1, "03", log).Select(w => w.Item2).ToArray();
             Assert.Equal(Enumerable.Range(0, 20).Select(i => i % 2 == 0 ? "0003FF" : "000000"), writes);
         }
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using APS_UI;
@@ -32,12 +31,6 @@ namespace APS.Tests
 
         private static T Field<T>(object o, string name) =>
             (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-
-        /// <summary>Times (ms) and values of the writes to a register of board 1 logged after fromLength.</summary>
-        private Tuple<long, string>[] Writes(string op, int fromLength) =>
-            _fixture.StubLog.Substring(fromLength).Split('\n')
-                .Select(l => Regex.Match(l, "^(\\d+) " + ServiceFixture.Board1 + " W " + op + " = (\\w+)$"))
-                .Where(m => m.Success).Select(m => Tuple.Create(long.Parse(m.Groups[1].Value), m.Groups[2].Value)).ToArray();
 
         /// <summary>The main window for board 1 as a run of the program opens it; messages are recorded, questions get Answer.</summary>
         private sealed class Window : IDisposable
@@ -79,7 +72,7 @@ namespace APS.Tests
                 Assert.True(shown.Wait(30000), "the window did not show");
                 Assert.Null(_error);
                 WaitFor(() => Status.StartsWith(connected ? "Connected" : "Not connected"), "status");
-                // The first poll refreshes the whole tab from a snapshot it read before; steps start after it.
+                // Steps start once the first poll has refreshed the whole tab.
                 WaitFor(() => Field<object>(_form, "_lastStates") != null, "the first poll");
             }
 
@@ -160,7 +153,7 @@ namespace APS.Tests
                 w.Click("btnPower");
                 w.Click("btnReset");
                 w.Click("btnStrongPower");
-                var presses = Writes("02", log);
+                var presses = _fixture.Writes(ServiceFixture.Board1, "02", log);
                 Assert.Equal(new[] { "000001", "000000", "000002", "000000", "000001", "000000" }, presses.Select(p => p.Item2));
                 Assert.InRange(presses[1].Item1 - presses[0].Item1, 500, 1300);
                 Assert.InRange(presses[5].Item1 - presses[4].Item1, 4000, 4800);
@@ -178,11 +171,11 @@ namespace APS.Tests
                 var log = _fixture.StubLog.Length;
                 w.Click("btnCMOS");
                 Assert.Contains("Would you like to perform Clear CMOS?", Assert.Single(w.Messages));
-                Assert.Empty(Writes(Relays, log));
+                Assert.Empty(_fixture.Writes(ServiceFixture.Board1, Relays, log));
 
                 w.Answer = DialogResult.Yes;
                 w.Click("btnCMOS"); // about 10 s: the hold time and the wait after AC are fixed
-                Assert.Equal(new[] { "000000", "000004", "000000", "000000", "000001" }, Writes(Relays, log).Select(x => x.Item2));
+                Assert.Equal(new[] { "000000", "000004", "000000", "000000", "000001" }, _fixture.Writes(ServiceFixture.Board1, Relays, log).Select(x => x.Item2));
                 w.WaitFor(() => w.Control<AMT_CheckedButton>("btnAC").Checked, "AC shown");
             }
         }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using APSCommonUtils.SpiUtils;
 using MpsseDrivers;
 using MpsseDrivers.Utils;
 
@@ -14,7 +15,6 @@ namespace SPICommon.Utils
     /// </summary>
     public class SpiBurner
     {
-        private const uint DEFAULT_CONFIG_OPTIONS = 0xffffffff;
         private const byte PAGE_PROGRAM = 0x02;
         private const byte READ_DATA = 0x03;
         private const byte READ_STATUS = 0x05;
@@ -52,7 +52,7 @@ namespace SPICommon.Utils
             }
             Close();
 
-            if (configOptions == DEFAULT_CONFIG_OPTIONS)
+            if (configOptions == SPICommand.DEFAULT_CONFIG_OPTIONS)
             {
                 configOptions = ChannelConfig.SetConfigOptions(GetMode(ChipSelect.FlashChip1), ChipSelect.FlashChip1, false);
             }

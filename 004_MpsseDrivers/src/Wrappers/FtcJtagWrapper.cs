@@ -63,10 +63,6 @@ namespace FtcDrivers.Wrappers
                                           byte[] writeBuffer, uint numBytesToWrite, uint tapControllerState);
 
     [DllImport(DLL_NAME)]
-    private static extern uint JTAG_Read(uint handle, [MarshalAs(UnmanagedType.Bool)] bool instructionRegister, uint numBits,
-                                         byte[] readBuffer, out uint numBytesReturned, uint tapControllerState);
-
-    [DllImport(DLL_NAME)]
     private static extern uint JTAG_WriteRead(uint handle, [MarshalAs(UnmanagedType.Bool)] bool instructionRegister, uint numBits,
                                               byte[] writeBuffer, uint numBytesToWrite, byte[] readBuffer,
                                               out uint numBytesReturned, uint tapControllerState);

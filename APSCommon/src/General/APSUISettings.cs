@@ -137,11 +137,12 @@ namespace APSCommon.General
 
         private static APSSettingsList Load()
         {
-            if (!File.Exists(FilePath))
+            var path = FilePath;
+            if (!File.Exists(path))
             {
                 return new APSSettingsList();
             }
-            using (var file = File.OpenRead(FilePath))
+            using (var file = File.OpenRead(path))
             {
                 return (APSSettingsList)new XmlSerializer(typeof(APSSettingsList)).Deserialize(file);
             }
@@ -180,8 +181,9 @@ namespace APSCommon.General
             {
                 ForEach(s => s.SelectedAPS = s == settings);
             }
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(FilePath)));
-            using (var file = File.Create(FilePath))
+            var path = FilePath;
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
+            using (var file = File.Create(path))
             {
                 new XmlSerializer(typeof(APSSettingsList)).Serialize(file, this);
             }
