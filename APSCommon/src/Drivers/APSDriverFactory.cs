@@ -37,30 +37,39 @@ namespace APSCommon.Drivers
     }
 
     /// <summary>
-    /// Calls the service through the client endpoint "APSService" of the program's config.
+    /// Calls the service through the client endpoint "APSService" of the program's config, one call
+    /// at a time over one channel that the process keeps: Mono's net.tcp listener now and then loses a
+    /// connection that comes right after another one closed. A failed call drops the channel (and
+    /// the factory, which Mono's Abort disposes), so the next call connects anew.
     /// </summary>
     internal static class ServiceClient
     {
+        private static readonly object Lock = new object();
         private static ChannelFactory<IFTCWrappersFacade> _factory;
+        private static IFTCWrappersFacade _channel;
 
         private static T Call<T>(System.Func<IFTCWrappersFacade, T> call)
         {
-            if (_factory == null)
+            lock (Lock)
             {
-                _factory = new ChannelFactory<IFTCWrappersFacade>("APSService");
-            }
-            var channel = _factory.CreateChannel();
-            var client = (IClientChannel)channel;
-            try
-            {
-                var result = call(channel);
-                client.Close();
-                return result;
-            }
-            catch
-            {
-                client.Abort();
-                throw;
+                try
+                {
+                    if (_channel == null)
+                    {
+                        _factory = new ChannelFactory<IFTCWrappersFacade>("APSService");
+                        _channel = _factory.CreateChannel();
+                    }
+                    return call(_channel);
+                }
+                catch
+                {
+                    if (_channel != null)
+                    {
+                        ((IClientChannel)_channel).Abort();
+                    }
+                    _channel = null;
+                    throw;
+                }
             }
         }
 
