@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.ServiceModel;
 using System.Text;
 using APSCommon;
 using APSCommonUtils;
@@ -18,20 +17,14 @@ namespace APS.Tests
     /// The service's jobs, called through WCF on the host as a client calls it.
     /// </summary>
     [Collection("Service")]
-    public class ServiceTests : IDisposable
+    public class ServiceTests
     {
         private readonly ServiceFixture _fixture;
-        private readonly IFTCWrappersFacade _facade;
+        private readonly IFTCWrappersFacade _facade = ServiceFixture.Facade;
 
         public ServiceTests(ServiceFixture fixture)
         {
             _fixture = fixture;
-            _facade = ServiceFixture.CreateFacade();
-        }
-
-        public void Dispose()
-        {
-            ((IClientChannel)_facade).Close();
         }
 
         private ServiceCommandStatus Execute(APSCommand command, out byte[] retBytes, out string message)
