@@ -59,7 +59,7 @@ namespace APS.Tests
 
         private class Installer : ProjectInstaller
         {
-            public void BeforeInstall()
+            public void RunBeforeInstall()
             {
                 OnBeforeInstall(new Hashtable());
             }
@@ -70,7 +70,7 @@ namespace APS.Tests
         {
             var installer = new Installer();
             // Mono has no service manager: finding the old service throws, and the installer goes on.
-            installer.BeforeInstall();
+            installer.RunBeforeInstall();
             var service = installer.Installers.OfType<ServiceInstaller>().Single();
             Assert.Equal(ProjectInstaller.SERVICE_NAME, service.ServiceName);
             Assert.Equal(ServiceStartMode.Automatic, service.StartType);
