@@ -45,7 +45,6 @@ namespace APSCommon.Drivers
     internal static class ServiceClient
     {
         private static readonly object Lock = new object();
-        private static ChannelFactory<IFTCWrappersFacade> _factory;
         private static IFTCWrappersFacade _channel;
 
         private static T Call<T>(System.Func<IFTCWrappersFacade, T> call)
@@ -56,8 +55,7 @@ namespace APSCommon.Drivers
                 {
                     if (_channel == null)
                     {
-                        _factory = new ChannelFactory<IFTCWrappersFacade>("APSService");
-                        _channel = _factory.CreateChannel();
+                        _channel = new ChannelFactory<IFTCWrappersFacade>("APSService").CreateChannel();
                     }
                     return call(_channel);
                 }
