@@ -68,6 +68,7 @@ namespace APSService
                         bool isExist = connectedDeviceList.Exists(device => device.ContainsSerialNumber(sn));
                         if (!isExist)
                         {
+                            CloseDevice(handlesSerialNumber);
                             HandlesDictionary.RemoveHandleBySerialNumber(handlesSerialNumber);
                         }
                     }
@@ -217,6 +218,7 @@ namespace APSService
                 if (handles.UsbHandle == null || handles.SpiHandle == null)
                 {
                     InitAps(deviceId);
+                    handles = HandlesDictionary.GetHandlesBySerialNumber(deviceId);
                 }
             }
             else
@@ -305,7 +307,16 @@ namespace APSService
                 }
             }
 
-            string deviceName = ReadFromApsUserArea(usbHandle);
+            string deviceName;
+            try
+            {
+                deviceName = ReadFromApsUserArea(usbHandle);
+            }
+            catch
+            {
+                FtcUsbWrapper.FT_NET_Close(usbHandle);
+                throw;
+            }
             int nameEnd = deviceName.IndexOf('\0');
             if (nameEnd >= 0)
             {

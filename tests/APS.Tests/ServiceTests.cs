@@ -3,11 +3,13 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Text;
 using APSCommon;
 using APSCommonUtils;
 using APSCommonUtils.Interfaces;
 using APSCommonUtils.SpiUtils;
+using FtcDrivers.Wrappers;
 using MpsseDrivers.Utils;
 using Xunit;
 
@@ -145,6 +147,45 @@ namespace APS.Tests
             Assert.Equal(ServiceCommandStatus.Failure, new APSService.FtcWrappersFacade().ExecuteCommand(
                 new List<APSCommand> { new APSCommand { CommandType = (APSCommandType)99 } }, out retBytes, ref message));
             Assert.Contains("Command not specified", message);
+        }
+    }
+
+    /// <summary>
+    /// The facade in this process, on the second board, which no other test in this process opens.
+    /// </summary>
+    [Collection("MpsseStub")]
+    public class FacadeHandleTests
+    {
+        [DllImport("ftd2xx.dll")]
+        private static extern uint FT_Close(IntPtr handle);
+
+        [Fact]
+        public void ABoardWhoseUsbHandleWentBadAnswersAgainAfterOneError()
+        {
+            var oldDir = Environment.GetEnvironmentVariable("APS_STUB_DIR");
+            var oldBoards = Environment.GetEnvironmentVariable("APS_STUB_BOARDS");
+            Environment.SetEnvironmentVariable("APS_STUB_DIR", ServiceFixture.NewTempDir());
+            Environment.SetEnvironmentVariable("APS_STUB_BOARDS", "APSTEST1,APSTEST2");
+            try
+            {
+                var facade = new APSService.FtcWrappersFacade();
+                byte[] retBytes;
+                string message = null;
+                Func<APSCommand, ServiceCommandStatus> execute = c => facade.ExecuteCommand(new List<APSCommand> { c }, out retBytes, ref message);
+                var read = new USBCommand { APSId = ServiceFixture.Board2, USBOp = USBOptions.Read, USBOpCode = 0x80 };
+                Assert.Equal(ServiceCommandStatus.Success, execute(read));
+                // The handle goes bad underneath, as when the board is plugged in again.
+                Assert.Equal(0u, FT_Close(FtcUsbWrapper.FT_NET_GetDeviceInfoList().Single(n => new string(n.SerialNumber) == ServiceFixture.Board2).ftHandle));
+
+                Assert.Equal(ServiceCommandStatus.Error, execute(read));
+                Assert.Equal(ServiceCommandStatus.Success, execute(new SPICommand { APSId = ServiceFixture.Board2, SpiOp = SPIOptions.Blank, FlashChip = ChipSelect.FlashChip1 }));
+                Assert.Equal(ServiceCommandStatus.Success, execute(read));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("APS_STUB_DIR", oldDir);
+                Environment.SetEnvironmentVariable("APS_STUB_BOARDS", oldBoards);
+            }
         }
     }
 }
