@@ -166,12 +166,12 @@ namespace MpsseDrivers
 
     public static void CloseChannel(uint handleAddress)
     {
-        // The GPIO lines are set back to 0x0F before the channel is closed; if that write fails
-        // the exception stops the close.
+        // The GPIO lines are set back to 0x0F before the channel is closed; the channel is closed
+        // even if that write fails, and the write's error is reported first.
         var Status = (FtcStatus)FT_WriteGPIO(handleAddress, 0x0F, 0x0F);
+        var closeStatus = (FtcStatus)SPI_CloseChannel(handleAddress);
         ThrowExceptionIfNeeded(Status);
-        Status = (FtcStatus)SPI_CloseChannel(handleAddress);        
-        ThrowExceptionIfNeeded(Status);
+        ThrowExceptionIfNeeded(closeStatus);
     }
 
     /// <summary>

@@ -55,7 +55,7 @@ static const char *status_text[STATUS_COUNT] = {
 #define FT2232H_ID 0x04036010u
 
 typedef struct { u32 Flags, Type, ID, LocId; char SerialNumber[16], Description[64]; void *ftHandle; } d2xx_node;
-typedef struct { u32 Flags, Type, ID, LocId; char SerialNumber[16], Description[64]; u32 handle; } mpsse_node;
+typedef struct { u32 Flags, Type, ID, LocId; char SerialNumber[16], Description[64]; void *handle; } mpsse_node;
 typedef struct { u32 ClockRate; u8 LatencyTimer; u32 ConfigOptions, Pins; uint16_t Reserved; } channel_config;
 
 enum { K_D2XX = 1, K_SPI, K_JTAG };
@@ -464,7 +464,7 @@ u32 SPI_GetChannelInfo(u32 index, mpsse_node *info)
   if (!info) return INVALID_PARAMETER;
   if (index >= (u32)boards(b)) return INVALID_DEVICE_NAME_INDEX;
   fill_node(b[index], index, 'A', &info->Flags, &info->Type, &info->ID, &info->LocId, info->SerialNumber, info->Description);
-  info->handle = find_open(K_SPI, b[index], 'A');
+  info->handle = (void *)find_open(K_SPI, b[index], 'A');
   info->Flags |= info->handle ? 1 : 0;
   return OK;
 }

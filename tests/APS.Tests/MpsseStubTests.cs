@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using MpsseDrivers;
 using MpsseDrivers.Utils;
 using Xunit;
@@ -32,6 +33,9 @@ namespace APS.Tests
                 var handle = MpsseSpiWrapper.OpenChannel((uint)index);
                 try
                 {
+                    // The native record ends in a pointer-sized handle.
+                    Assert.Equal(96 + IntPtr.Size, Marshal.SizeOf(typeof(FtDeviceListInfo)));
+                    Assert.Equal((IntPtr)handle, MpsseSpiWrapper.GetChannelInfo((uint)index).ChipHandleAddress);
                     var config = new ChannelConfig { ClockRateKhz = 10000 };
                     config.ConfigOptions = ChannelConfig.SetConfigOptions(SpiMode.SpiMode0, ChipSelect.FlashChip1, false);
                     MpsseSpiWrapper.InitChannel(handle, ref config);

@@ -45,9 +45,8 @@ namespace MpsseDrivers.Utils
       set
       {
         var intVal = (uint) value;
-        // Clears the two mode bits and also bits 24 to 31, so any high option bits are lost
-        // whenever the mode is set.
-        ConfigOptions &= 0x00FFFFFCu;
+        // Clears only the two mode bits.
+        ConfigOptions &= (~0x3u);
         ConfigOptions |= intVal;
       }
     }
@@ -75,9 +74,8 @@ namespace MpsseDrivers.Utils
     {
       get
       {
-        // Compares everything above bit 4 against 1, so this reads false only when bit 5 is set
-        // and no higher bits are set.
-        var activeStateBit = ConfigOptions >> 5;
+        // Reads bit 5 alone, whatever the higher bits hold.
+        var activeStateBit = (ConfigOptions >> 5) & 1u;
         return (activeStateBit == 1u ? false : true);
       }
       set

@@ -19,9 +19,8 @@ namespace MpsseDrivers.Utils
     [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 64)]
     public string Description;
     /// <summary>
-    /// Declared as a 32-bit uint, so this layout matches a native handle only where pointers are 32
-    /// bits.
+    /// Pointer-sized, as the native handle is.
     /// </summary>
-    public uint ChipHandleAddress; // handle to a device 
+    public IntPtr ChipHandleAddress; // handle to a device 
   }
 }
