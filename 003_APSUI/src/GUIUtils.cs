@@ -43,7 +43,9 @@ namespace APS_UI
                 // If signal N/A do not apply 7 segment font
                 if(String.Compare(currentLabel.Text,"N/A", true) == 0)
                 {
-                    if (currentLabel.Font.Name == _7SegFont.Name)
+                    // No move when the 7-segment font fell back to the plain font, as the text
+                    // branch then never moves the label back.
+                    if (currentLabel.Font.Name == _7SegFont.Name && _7SegFont.Name != _textFont.Name)
                     {
                         // Moving the label by 2 pixels when the font changes offsets the two
                         // fonts' different baselines; the up and down moves must stay paired.
@@ -71,7 +73,7 @@ namespace APS_UI
             try
             {
                 // The font data is registered with GDI and with a private collection; the
-                // collection keeps a copy, so the temporary buffer can be freed afterwards.
+                // collection reads the buffer for as long as the font is used, so it is never freed.
                 privateFontCollection = new PrivateFontCollection();
                 Byte[] fontMem = Resources.LCDM2B__;
                 IntPtr buffer = Marshal.AllocCoTaskMem(fontMem.Length); 
@@ -80,15 +82,14 @@ namespace APS_UI
                                                                System.IntPtr.Zero, out dummy);
                 Marshal.Copy(fontMem, 0, buffer, fontMem.Length);
                 privateFontCollection.AddMemoryFont(buffer, fontMem.Length);
-                Marshal.FreeCoTaskMem(buffer);
                 
                 return new Font(privateFontCollection.Families[0], 8.5F, System.Drawing.FontStyle.Bold);
             }
             catch(Exception e)
             {
                 _logger.Error("Error creating LCD Font",e);
-                // If loading fails, the plain font is returned and cached, so the label's Y shift
-                // still happens but shows no visual difference.
+                // If loading fails, the plain font is returned and cached, and the label is not
+                // shifted.
                 return _textFont;
             }
         }

@@ -96,8 +96,8 @@ namespace APS_UI
         /// </summary>
         private void UCExternalButtonPressedFunc()
         {
-            // If the manager call throws, CurrentState is left as it was and the error is only
-            // logged.
+            // If the manager call throws, CurrentState is left as it was, the switch shows it
+            // again and the error is logged.
             try
             {
                 if (CurrentState == State.Set)
@@ -118,6 +118,7 @@ namespace APS_UI
             catch (Exception e)
             {
                 _logger.Error("Erorr connecting/disconnecting User Control Switch", e);
+                UpdateButtonState();
             }
 
         }
@@ -238,10 +239,12 @@ namespace APS_UI
 
         private void TextName_MouseHover(object sender, EventArgs e)
         {
-            // Names of 6 characters or fewer set no tooltip.
-            if (txtName.Text.Length > 6)
+            // Names of 6 characters or fewer set no tooltip. The tooltip goes on the hovered
+            // control, the label or the text box, with its own text.
+            var hovered = (Control)sender;
+            if (hovered.Text.Length > 6)
             {
-                generalToolTip.SetToolTip(txtName, txtName.Text);
+                generalToolTip.SetToolTip(hovered, hovered.Text);
             }
         }
 

@@ -47,8 +47,9 @@ namespace APS_UI
         private void ApsManagerChangeEventHandler(IApsManager newManager)
         {
             // Event handlers and button clicks read _apsManager when they run, so they use the new
-            // manager from the next call on.
+            // manager from the next call on; the extension buttons keep theirs, so they are rebuilt.
             _apsManager = newManager;
+            UpdateExBtnsUCs();
         }
 
         private void DisplayInfrequentSettingsChanges(bool isConnected)
@@ -78,8 +79,10 @@ namespace APS_UI
             }
 
             // The old buttons must leave the table before the rebuild, or the new set would be
-            // added next to them. After the rebuild all buttons are disabled until the next
-            // DisplayRelevantExternals.
+            // added next to them, and are disposed. After the rebuild all buttons are disabled
+            // until the next DisplayRelevantExternals.
+            foreach (var extButton in _extList.Where(b => b != null))
+                extButton.Dispose();
             tblExt.Controls.Clear();
             _extList = new UCExternalButton[MAX_EXTENSIONS];
             CreateExBtnsUCs();
@@ -99,7 +102,7 @@ namespace APS_UI
                 }
 
                 // Each button keeps the manager it was built with. After an
-                // ApsManagerChangedEvent, only a rebuild through UpdateExBtnsUCs hands it the new
+                // ApsManagerChangedEvent, the rebuild through UpdateExBtnsUCs hands it the new
                 // one.
                 _extList[idx] = new UCExternalButton(_apsManager, idx, relay.CustomName,
                     SetExtensionLabelUpdateCallback(idx));
@@ -120,10 +123,10 @@ namespace APS_UI
                 // when connected and the connector is enabled.
                 _extList[i].Enabled = false;
                 // order is incremented before use, so it runs from 1 to 19 and maps to the grid
-                // with 4 rows: i=0 (order 1) goes to column 0, row 0; i=2 (order 3) to column 0,
-                // row 2; i=4 (order 5) to column 1, row 0. Nineteen buttons need the 5 columns
+                // with 4 rows: i=0 (order 1) goes to column 0, row 0; i=3 (order 4) to column 0,
+                // row 3; i=4 (order 5) to column 1, row 0. Nineteen buttons need the 5 columns
                 // tblExt has.
-                tblExt.Controls.Add(_extList[i], order / tblExt.RowCount, (order % tblExt.RowCount) - 1);
+                tblExt.Controls.Add(_extList[i], (order - 1) / tblExt.RowCount, (order - 1) % tblExt.RowCount);
             }
         }
 

@@ -91,6 +91,8 @@ namespace APS.Tests
                 return (T)_form.EndInvoke(call);
             }
             public void Do(Action step) => On(() => { step(); return 0; });
+            /// <summary>The factory makes a new manager and raises the change, as when another APS version is chosen.</summary>
+            public IApsManager NewManager() => On(() => { ResetManager(); return ApsManagerFactory.SetApsDriverType(APSVersion.APS3, Field<GuiEventManager>(_form, "_guiEventManager")); });
             public void Click(string name) => Do(() => Control<Control>(name).GetType().GetMethod("PerformClick").Invoke(Control<Control>(name), null));
             public void WaitFor(Func<bool> condition, string what)
             {
@@ -217,6 +219,7 @@ namespace APS.Tests
                     return _fixture.Register(Board, Relays) + " " + w.On(() => switchOf(i).IsOn);
                 };
                 Assert.Equal(19, switches.Length);
+                Assert.Equal(new TableLayoutPanelCellPosition(0, 3), w.On(() => w.Control<TableLayoutPanel>("tblExt").GetCellPosition(switches[3])));
                 Assert.True(w.On(() => switches.All(s => s.Enabled)));
                 Assert.Equal(Enumerable.Range(1, 19).Select(i => "Ext " + i), w.On(() => switches.Select(s => Field<Label>(s, "lblName").Text).ToArray()));
                 Assert.Equal(Enumerable.Range(0, 19).Select(i => i == 1), w.On(() => switches.Select((s, i) => switchOf(i).IsOn).ToArray()));
@@ -238,6 +241,11 @@ namespace APS.Tests
                     fifth.GetType().GetMethod("HandleNameChange", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(fifth, null);
                 });
                 Assert.Equal("Lamp False", w.On(() => Field<Label>(fifth, "lblName").Text + " " + txtName.Visible));
+
+                var old = w.Manager;
+                var fresh = w.NewManager();
+                Assert.True(w.On(() => w.Switches.All(s => Field<IApsManager>(s, "_apsMgr") == fresh)));
+                old.Dispose();
             }
 
             // Closing the window saved the name in the settings file that the command line reads.

@@ -242,9 +242,7 @@ namespace APS_UI.CLI
 
                     default:
                         // identify, getDev, initDev, inex, ver, upgrade, setActiveUSB and
-                        // getActiveUSB all land here. That method returns true on success without
-                        // calling Finalization, so closeAps only takes effect on its failure
-                        // paths.
+                        // getActiveUSB all land here. That method calls Finalization itself.
                         return RunCommandAps3Only(command, closeAps, args);
                 }
             }
@@ -608,7 +606,7 @@ namespace APS_UI.CLI
                     break;
             }
 
-            return true;
+            return Finalization(true, closeAps);
         }
 
         /// <summary>

@@ -22,9 +22,9 @@ namespace APS_UI.User_Controls
                 bool changed = (_isOn) != (value);
                 _isOn = value;
 
-                // Repaints only on a real change. Setting the same value again keeps any hover
-                // image in place.
-                if (changed)
+                // Repaints only on a real change of an enabled switch. Setting the same value again
+                // keeps any hover image in place, and a disabled switch keeps its disabled image.
+                if (changed && this.Enabled)
                 {
                     SetSwitchBackgroundImage();
                 }
