@@ -64,17 +64,7 @@ namespace APSService
 
         private Color ConvertConsoleColor(ConsoleColor color)
         {
-            // Console colours without a drawing colour of the same name and brightness.
-            switch (color)
-            {
-                case ConsoleColor.DarkYellow:
-                    return Color.Olive;
-                case ConsoleColor.Gray:
-                    return Color.Silver;
-                case ConsoleColor.DarkGray:
-                    return Color.Gray;
-            }
-            return Color.FromName(color.ToString());
+            return ReporterColors.FromConsoleColor(color);
         }
     }
 }

@@ -31,18 +31,8 @@ namespace APS_UI
         private Color ConvertConsoleColor(ConsoleColor color)
         {
             // Uses the console color's name as a Color name, for example ConsoleColor.Red becomes
-            // Color.Red; the colours without a drawing colour of the same name and brightness are
-            // mapped by hand.
-            switch (color)
-            {
-                case ConsoleColor.DarkYellow:
-                    return Color.Olive;
-                case ConsoleColor.Gray:
-                    return Color.Silver;
-                case ConsoleColor.DarkGray:
-                    return Color.Gray;
-            }
-            return Color.FromName(color.ToString());
+            // Color.Red, but for the colours without a drawing colour of that name and brightness.
+            return ReporterColors.FromConsoleColor(color);
         }
 
         public void LogMessage(string message)

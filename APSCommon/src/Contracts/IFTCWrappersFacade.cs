@@ -41,6 +41,28 @@ namespace APSCommonUtils.Interfaces
         void ReportProcessPercentage(int processPercentage);
     }
 
+    /// <summary>
+    /// The drawing colour that a reporter shows for a console colour.
+    /// </summary>
+    public static class ReporterColors
+    {
+        public static Color FromConsoleColor(ConsoleColor color)
+        {
+            // By name, except the console colours without a drawing colour of the same name and
+            // brightness.
+            switch (color)
+            {
+                case ConsoleColor.DarkYellow:
+                    return Color.Olive;
+                case ConsoleColor.Gray:
+                    return Color.Silver;
+                case ConsoleColor.DarkGray:
+                    return Color.Gray;
+            }
+            return Color.FromName(color.ToString());
+        }
+    }
+
     public static class MessageSeverity
     {
         public enum Severity
