@@ -23,7 +23,7 @@ namespace APS.Tests
             var info = new ProcessStartInfo("mono-service", "-l:" + lockFile + " APSSreviceHost.exe")
             {
                 UseShellExecute = false,
-                WorkingDirectory = Path.GetDirectoryName(ServiceFixture.PartExe("001_APSSreviceHost", "APSSreviceHost.exe"))
+                WorkingDirectory = Path.GetDirectoryName(ServiceFixture.PartExe("APSSreviceHost", "APSSreviceHost.exe"))
             };
             Process.Start(info).WaitForExit();
         }
