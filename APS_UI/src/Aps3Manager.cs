@@ -122,7 +122,7 @@ namespace APS_UI
             uint value;
             for (int iteration = 0; iteration < 20; iteration++)
             {
-                value = (uint)(iteration % 2 == 0 ? ALL_LEDS_ON : ALL_LEDS_OFF);
+                value = iteration % 2 == 0 ? ALL_LEDS_ON : ALL_LEDS_OFF;
                 _apsDriver.SetLeds(value);
                 // This blocks the calling thread for the whole 10 seconds.
                 Thread.Sleep(500);

@@ -92,13 +92,10 @@ namespace APS_UI
                     // member; a member without that attribute lands in the catch and counts as no
                     // battery.
                     Type enumTypeName = typeof(PowerDataStructure.PlatformType);
-                    PowerDataStructure.PlatformType isBatteryPlatform = Settings.PlatformType;
-                    string type = enumTypeName.GetMember(isBatteryPlatform.ToString())[0]
-                                                   .GetCustomAttributes(typeof(FieldNameAttribute),false)[0].ToString();
-                    
-                    FieldNameAttribute casted = ((FieldNameAttribute)enumTypeName.GetMember(isBatteryPlatform.ToString())[0]
-                                                   .GetCustomAttributes(typeof(FieldNameAttribute), false)[0]);
-                    return casted.HasBattery;
+                    PowerDataStructure.PlatformType platformType = Settings.PlatformType;
+                    FieldNameAttribute attribute = (FieldNameAttribute)enumTypeName.GetMember(platformType.ToString())[0]
+                                                   .GetCustomAttributes(typeof(FieldNameAttribute), false)[0];
+                    return attribute.HasBattery;
                 }
                 catch
                 {
@@ -198,7 +195,7 @@ namespace APS_UI
                     try
                     {
                         // Relies on Inex1 to Inex5 being consecutive values in ExtendedSignals.
-                        inexes[i] = this.GetExtendedSignalState(platformSignals, (ExtendedSignals)(ExtendedSignals.Inex1 + i)).ToString();
+                        inexes[i] = this.GetExtendedSignalState(platformSignals, ExtendedSignals.Inex1 + i).ToString();
                     }
                     catch (Exception)
                     {
@@ -279,14 +276,12 @@ namespace APS_UI
 
         public T GetState<T>(BitArray platformSignals) where T : struct
         {
-            T state = _apsDriver.GetState<T>(platformSignals);
-            return state;
+            return _apsDriver.GetState<T>(platformSignals);
         }
 
         public T GetState<T>() where T : struct
         {
-            T state = _apsDriver.GetState<T>();
-            return state;
+            return _apsDriver.GetState<T>();
         }
 
         public string GetPostCodeString()

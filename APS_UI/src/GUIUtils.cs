@@ -78,8 +78,7 @@ namespace APS_UI
                 Byte[] fontMem = Resources.LCDM2B__;
                 IntPtr buffer = Marshal.AllocCoTaskMem(fontMem.Length); 
                 uint dummy;
-                IntPtr fontCollection = AddFontMemResourceEx(fontMem, fontMem.Length,
-                                                               System.IntPtr.Zero, out dummy);
+                AddFontMemResourceEx(fontMem, fontMem.Length, System.IntPtr.Zero, out dummy);
                 Marshal.Copy(fontMem, 0, buffer, fontMem.Length);
                 privateFontCollection.AddMemoryFont(buffer, fontMem.Length);
                 

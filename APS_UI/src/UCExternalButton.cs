@@ -102,15 +102,14 @@ namespace APS_UI
             {
                 if (CurrentState == State.Set)
                 {
-                    // Connector numbering starts at 3 for this control, so _index 0 maps to
-                    // (APSConnector)3 and _index 2 to (APSConnector)5. The same offset is used for
-                    // connect, disconnect and the read-back.
-                    _apsMgr.DisconnectConnector((APSConnector)(3 + _index));
+                    // _index counts from EXT1, so _index 0 maps to EXT1 and _index 2 to EXT3. The
+                    // same offset is used for connect, disconnect and the read-back.
+                    _apsMgr.DisconnectConnector(APSConnector.EXT1 + _index);
                     CurrentState = State.Clear;
                 }
                 else
                 {
-                    _apsMgr.ConnectConnector((APSConnector)(3 + _index));
+                    _apsMgr.ConnectConnector(APSConnector.EXT1 + _index);
                     CurrentState = State.Set;
                 }
                 
@@ -149,9 +148,9 @@ namespace APS_UI
         {
             try
             {
-                // This must use the same 3 + _index mapping as UCExternalButtonPressedFunc, or the
+                // This must use the same EXT1 + _index mapping as UCExternalButtonPressedFunc, or the
                 // switch would show a different relay than the one it drives.
-                return _apsMgr.IsConnectorSet((APSConnector) (3 + _index), relayBytes) ? State.Set : State.Clear;
+                return _apsMgr.IsConnectorSet(APSConnector.EXT1 + _index, relayBytes) ? State.Set : State.Clear;
             }
             catch(Exception ex)
             {

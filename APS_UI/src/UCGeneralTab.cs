@@ -108,11 +108,8 @@ namespace APS_UI
                     SetExtensionLabelUpdateCallback(idx));
             }
 
-            int order = 0;
             for (int i = 0; i < _extList.Length; i++)
             {
-                order++;
-             
                 // Every slot without a configured relay still gets a button with an empty name.
                 // DisplayRelevantExternals indexes all 19 entries and relies on none being null.
                 if (_extList[i] == null)
@@ -122,11 +119,10 @@ namespace APS_UI
                 // Buttons start disabled. Only DisplayRelevantExternals enables them, and only
                 // when connected and the connector is enabled.
                 _extList[i].Enabled = false;
-                // order is incremented before use, so it runs from 1 to 19 and maps to the grid
-                // with 4 rows: i=0 (order 1) goes to column 0, row 0; i=3 (order 4) to column 0,
-                // row 3; i=4 (order 5) to column 1, row 0. Nineteen buttons need the 5 columns
-                // tblExt has.
-                tblExt.Controls.Add(_extList[i], (order - 1) / tblExt.RowCount, (order - 1) % tblExt.RowCount);
+                // The buttons fill the grid's 4 rows column by column: i=0 goes to column 0, row 0;
+                // i=3 to column 0, row 3; i=4 to column 1, row 0. Nineteen buttons need the 5
+                // columns tblExt has.
+                tblExt.Controls.Add(_extList[i], i / tblExt.RowCount, i % tblExt.RowCount);
             }
         }
 

@@ -435,11 +435,11 @@ namespace APS_UI.CLI
         {
             // The version in the second argument is parsed case-insensitively, and numeric strings
             // also parse.
-            APSVersion aPsVersion;
+            APSVersion apsVersion;
             var deviceId = string.Empty;
 
             // parse the APS version
-            if (!Enum.TryParse(args[1], true, out aPsVersion))
+            if (!Enum.TryParse(args[1], true, out apsVersion))
             {
                 ConsoleManagment.PrintCliMessage(ConsoleColor.Red, true, "Failed to Init invalid argument for Intel® APS version");
                 return false;
@@ -458,11 +458,11 @@ namespace APS_UI.CLI
 
             // The factory returns a manager for the requested version. It replaces the current one
             // for this and all later commands.
-            _apsMgr = ApsManagerFactory.SetApsDriverType(aPsVersion, null);
+            _apsMgr = ApsManagerFactory.SetApsDriverType(apsVersion, null);
             if (_apsMgr == null)
             {
                 // Thrown rather than continuing without a manager.
-                throw new APSException("No APS manager available for " + aPsVersion);
+                throw new APSException("No APS manager available for " + apsVersion);
             }
 
             // Saved settings that match these defaults take priority over the fresh ones, so a

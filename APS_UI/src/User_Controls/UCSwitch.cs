@@ -19,7 +19,7 @@ namespace APS_UI.User_Controls
             get { return _isOn; }
             set
             {
-                bool changed = (_isOn) != (value);
+                bool changed = _isOn != value;
                 _isOn = value;
 
                 // Repaints only on a real change of an enabled switch. Setting the same value again
