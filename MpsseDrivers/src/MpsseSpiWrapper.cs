@@ -20,7 +20,7 @@ namespace MpsseDrivers
     private const uint DEFAULT_PINS_VALUE = 0x0;
     private const string LIB_DLL_NAME = "libMPSSE.dll";
     private const string FTC_DLL_NAME = "ftcspi.dll";
-    private const CallingConvention CALLING_CONVENTION = (CallingConvention.Cdecl);
+    private const CallingConvention CALLING_CONVENTION = CallingConvention.Cdecl;
     #endregion
     #region Locker
     /// <summary>
@@ -37,37 +37,37 @@ namespace MpsseDrivers
     [DllImport(LIB_DLL_NAME, EntryPoint = "Cleanup_libMPSSE")]
     private static extern void Cleanup_libMPSSE();
 
-    [DllImport(LIB_DLL_NAME, EntryPoint = "SPI_GetNumChannels", CallingConvention=(CallingConvention.Cdecl))]
+    [DllImport(LIB_DLL_NAME, EntryPoint = "SPI_GetNumChannels", CallingConvention = CALLING_CONVENTION)]
     private static extern uint SPI_GetNumChannels(out uint numChannels);
 
-    [DllImport(LIB_DLL_NAME, CharSet = CharSet.Ansi, EntryPoint = "SPI_GetChannelInfo", CallingConvention=(CallingConvention.Cdecl))]
+    [DllImport(LIB_DLL_NAME, CharSet = CharSet.Ansi, EntryPoint = "SPI_GetChannelInfo", CallingConvention = CALLING_CONVENTION)]
     private static extern uint SPI_GetChannelInfo(uint index, out FtDeviceListInfo channelInfo);
 
-    [DllImport(LIB_DLL_NAME, EntryPoint = "SPI_OpenChannel", CallingConvention=(CallingConvention.Cdecl))]
+    [DllImport(LIB_DLL_NAME, EntryPoint = "SPI_OpenChannel", CallingConvention = CALLING_CONVENTION)]
     private static extern uint SPI_OpenChannel(uint index, out uint deviceHandle);
 
-    [DllImport(LIB_DLL_NAME, EntryPoint = "SPI_InitChannel", CallingConvention=(CallingConvention.Cdecl))]
+    [DllImport(LIB_DLL_NAME, EntryPoint = "SPI_InitChannel", CallingConvention = CALLING_CONVENTION)]
     private static extern uint SPI_InitChannel(uint deviceHandle, ref ChannelConfig config);
 
-    [DllImport(LIB_DLL_NAME, EntryPoint = "SPI_CloseChannel", CallingConvention=(CallingConvention.Cdecl))]
+    [DllImport(LIB_DLL_NAME, EntryPoint = "SPI_CloseChannel", CallingConvention = CALLING_CONVENTION)]
     private static extern uint SPI_CloseChannel(uint deviceHandle);
 
-    [DllImport(LIB_DLL_NAME, EntryPoint = "SPI_Read", CallingConvention=(CallingConvention.Cdecl))]
+    [DllImport(LIB_DLL_NAME, EntryPoint = "SPI_Read", CallingConvention = CALLING_CONVENTION)]
     private static extern uint SPI_Read(uint deviceHandle, byte[] buffer, uint sizeToRead, out uint readSize, uint readOption);
 
-    [DllImport(LIB_DLL_NAME, EntryPoint = "SPI_Write", CallingConvention=(CallingConvention.Cdecl))]
+    [DllImport(LIB_DLL_NAME, EntryPoint = "SPI_Write", CallingConvention = CALLING_CONVENTION)]
     private static extern uint SPI_Write(uint deviceHandle, byte[] buffer, uint sizeToWrite, out uint writtenSize, uint writeOption);
 
-    [DllImport(LIB_DLL_NAME, EntryPoint = "SPI_IsBusy", CallingConvention=(CallingConvention.Cdecl))]
+    [DllImport(LIB_DLL_NAME, EntryPoint = "SPI_IsBusy", CallingConvention = CALLING_CONVENTION)]
     private static extern uint SPI_IsBusy(uint deviceNameIndex, out bool state);
 
-    [DllImport(LIB_DLL_NAME, EntryPoint = "SPI_ChangeCS", CallingConvention=(CallingConvention.Cdecl))]
+    [DllImport(LIB_DLL_NAME, EntryPoint = "SPI_ChangeCS", CallingConvention = CALLING_CONVENTION)]
     private static extern uint SPI_ChangeCS(uint deviceNameIndex, uint configOption);
 
     [DllImport(FTC_DLL_NAME, EntryPoint = "SPI_GetErrorCodeString")]
     private static extern uint SPI_GetErrorCodeString(string language, uint statusCode, byte[] pErrorMessage, uint bufferSize);
 
-    [DllImport(LIB_DLL_NAME, EntryPoint = "FT_WriteGPIO", CallingConvention=(CallingConvention.Cdecl))]
+    [DllImport(LIB_DLL_NAME, EntryPoint = "FT_WriteGPIO", CallingConvention = CALLING_CONVENTION)]
     private static extern uint FT_WriteGPIO(uint deviceNameIndex, byte directions, byte values);   
     #endregion
 
@@ -154,23 +154,23 @@ namespace MpsseDrivers
     {
         // Drives the low four GPIO lines as outputs with pattern 0x0B; SpiCloseBuffer and
         // CloseChannel drive all four high with 0x0F.
-        var Status = (FtcStatus)FT_WriteGPIO(handleAddress, 0x0F, 0x0B);
-        ThrowExceptionIfNeeded(Status);
+        var status = (FtcStatus)FT_WriteGPIO(handleAddress, 0x0F, 0x0B);
+        ThrowExceptionIfNeeded(status);
     }
 
     public static void SpiCloseBuffer(uint handleAddress)
     {
-        var Status = (FtcStatus)FT_WriteGPIO(handleAddress, 0x0F, 0x0F);
-        ThrowExceptionIfNeeded(Status);
+        var status = (FtcStatus)FT_WriteGPIO(handleAddress, 0x0F, 0x0F);
+        ThrowExceptionIfNeeded(status);
     }
 
     public static void CloseChannel(uint handleAddress)
     {
         // The GPIO lines are set back to 0x0F before the channel is closed; the channel is closed
         // even if that write fails, and the write's error is reported first.
-        var Status = (FtcStatus)FT_WriteGPIO(handleAddress, 0x0F, 0x0F);
+        var status = (FtcStatus)FT_WriteGPIO(handleAddress, 0x0F, 0x0F);
         var closeStatus = (FtcStatus)SPI_CloseChannel(handleAddress);
-        ThrowExceptionIfNeeded(Status);
+        ThrowExceptionIfNeeded(status);
         ThrowExceptionIfNeeded(closeStatus);
     }
 
@@ -216,19 +216,16 @@ namespace MpsseDrivers
                                            byte[] secondBytesToWrite, uint secondCount)
     {
         uint sizeTransferredFirst, sizeTransferredSecond;
-        var optionsBitMap1 = ASSERT_BEFORE_BEGIN;
-        var optionsBitMap2 = ASSERT_AFTER_END;
-        var status = (FtcStatus)SPI_Write(handleAddress, firstBytesToWrite, firstCount, out sizeTransferredFirst, optionsBitMap1);
+        var status = (FtcStatus)SPI_Write(handleAddress, firstBytesToWrite, firstCount, out sizeTransferredFirst, ASSERT_BEFORE_BEGIN);
         ThrowExceptionIfNeeded(status);
-        status = (FtcStatus)SPI_Write(handleAddress, secondBytesToWrite, secondCount, out sizeTransferredSecond, optionsBitMap2);
+        status = (FtcStatus)SPI_Write(handleAddress, secondBytesToWrite, secondCount, out sizeTransferredSecond, ASSERT_AFTER_END);
         ThrowExceptionIfNeeded(status);
         return sizeTransferredFirst + sizeTransferredSecond;
     }
 
     public static void ChangeCs(uint handleAddress, ref ChannelConfig channelConfig)
     {
-      var configOptions = channelConfig.ConfigOptions;
-      var status = (FtcStatus)SPI_ChangeCS(handleAddress, configOptions);
+      var status = (FtcStatus)SPI_ChangeCS(handleAddress, channelConfig.ConfigOptions);
       ThrowExceptionIfNeeded(status);
     }
 
@@ -247,12 +244,10 @@ namespace MpsseDrivers
     /// </summary>
     public static void FpgaReset(uint handleAddress)
     {
-      byte valueLow = 0x0E;
-      var Status = (FtcStatus)FT_WriteGPIO(handleAddress, 0x0f, valueLow);
-      ThrowExceptionIfNeeded(Status);
-      valueLow = 0x0F;
-      Status = (FtcStatus)FT_WriteGPIO(handleAddress, 0x0f, valueLow);
-      ThrowExceptionIfNeeded(Status);
+      var status = (FtcStatus)FT_WriteGPIO(handleAddress, 0x0f, 0x0E);
+      ThrowExceptionIfNeeded(status);
+      status = (FtcStatus)FT_WriteGPIO(handleAddress, 0x0f, 0x0F);
+      ThrowExceptionIfNeeded(status);
     }
     #endregion
   }

@@ -38,16 +38,13 @@ namespace MpsseDrivers.Utils
     {
       get
       {
-        var spiModeBits = 0x3u;
-        spiModeBits &= ConfigOptions;
-        return (SpiMode) spiModeBits;
+        return (SpiMode)(ConfigOptions & 0x3u);
       }
       set
       {
-        var intVal = (uint) value;
         // Clears only the two mode bits.
-        ConfigOptions &= (~0x3u);
-        ConfigOptions |= intVal;
+        ConfigOptions &= ~0x3u;
+        ConfigOptions |= (uint)value;
       }
     }
 
@@ -55,15 +52,12 @@ namespace MpsseDrivers.Utils
     {
       get
       {
-        var chipSelBits = 0x1Cu;
-        chipSelBits &= ConfigOptions;
-        return (ChipSelect)chipSelBits;
+        return (ChipSelect)(ConfigOptions & 0x1Cu);
       }
       set
       {
-        var intVal = (uint)value;
-        ConfigOptions &= (~0x1Cu);
-        ConfigOptions |= intVal;
+        ConfigOptions &= ~0x1Cu;
+        ConfigOptions |= (uint)value;
       }
     }
 
@@ -76,7 +70,7 @@ namespace MpsseDrivers.Utils
       {
         // Reads bit 5 alone, whatever the higher bits hold.
         var activeStateBit = (ConfigOptions >> 5) & 1u;
-        return (activeStateBit == 1u ? false : true);
+        return activeStateBit != 1u;
       }
       set
       {
@@ -86,7 +80,7 @@ namespace MpsseDrivers.Utils
         }
         else
         {
-          ConfigOptions &= (~0x20u);
+          ConfigOptions &= ~0x20u;
         }
       }
     }
