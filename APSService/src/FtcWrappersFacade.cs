@@ -64,8 +64,7 @@ namespace APSService
                     List<DEVICE_INFO> connectedDeviceList = GetConnectedDevices();
                     foreach (var handlesSerialNumber in HandlesDictionary.GetAllHandlesSerialNumbers())
                     {
-                        string sn = handlesSerialNumber;
-                        bool isExist = connectedDeviceList.Exists(device => device.ContainsSerialNumber(sn));
+                        bool isExist = connectedDeviceList.Exists(device => device.ContainsSerialNumber(handlesSerialNumber));
                         if (!isExist)
                         {
                             CloseDevice(handlesSerialNumber);
@@ -423,9 +422,7 @@ namespace APSService
 
         private static bool CheckForInaccessibleDevices(IEnumerable<FT_DEVICE_LIST_INFO_NODE> list)
         {
-            var incorrectDevCount = list.Where(device => device.LocId == 0 && device.ID == 0).Count();
-
-            return incorrectDevCount > 0;
+            return list.Where(device => device.LocId == 0 && device.ID == 0).Count() > 0;
         }
 
         private void CloseDevice(string serialNumber)
@@ -534,8 +531,7 @@ namespace APSService
             {
                 return;
             }
-            USBOptions usbOpMode = cmd.USBOp;
-            switch (usbOpMode)
+            switch (cmd.USBOp)
             {
                 case USBOptions.Read:
                     ReadFromAps(handle, cmd.USBOpCode, out retBytes);
@@ -570,15 +566,13 @@ namespace APSService
         {
             byte[] retBytes;
             ReadFromApsUserArea(handle, out retBytes);
-            var result = Encoding.ASCII.GetString(retBytes);
-            return result;
+            return Encoding.ASCII.GetString(retBytes);
         }
 
         private static string WriteToApsUserArea(NETDeviceHandle handle, byte[] byteArr)
         {
             FtcUsbWrapper.FT_NET_EEWriteUserArea(handle, byteArr);
-            var result = Encoding.ASCII.GetString(byteArr);
-            return result;
+            return Encoding.ASCII.GetString(byteArr);
         }
 
         private static void RunSpiCommand(SpiBurner spiHandle, SPICommand cmd, out byte[] retBytes)
@@ -654,8 +648,7 @@ namespace APSService
             {
                 return;
             }
-            JTAGOptions jtagOpMode = cmd.JTAGOp;
-            if (jtagOpMode == JTAGOptions.FPGA_UPDATE)
+            if (cmd.JTAGOp == JTAGOptions.FPGA_UPDATE)
             {
                 UpdateFpgaVersion(cmd);
             }
