@@ -6,7 +6,7 @@ using Xunit;
 namespace APS.Tests
 {
     /// <summary>
-    /// The command line's jobs, each command a new process of the UI exe, against the host and the
+    /// The command line's commands, each one a new process of the UI exe, against the host and the
     /// stand-in with two boards.
     /// </summary>
     [Collection("Service")]

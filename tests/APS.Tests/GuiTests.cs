@@ -15,7 +15,7 @@ using Xunit;
 
 namespace APS.Tests
 {
-    /// <summary>The main window's jobs, the window as the program makes it, each step on its UI thread.</summary>
+    /// <summary>The main window's actions, the window as the program makes it, each step on its UI thread.</summary>
     [Collection("Service")]
     public class GuiTests
     {
