@@ -270,7 +270,7 @@ namespace APSService
 
             try
             {
-                spiHandle.InitSpiChannel(0xffffffff, true, chipInfo.SerialNumber);
+                spiHandle.InitSpiChannel(SPICommand.DEFAULT_CONFIG_OPTIONS, true, chipInfo.SerialNumber);
             }
             catch (Exception ex)
             {
